@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CrossPromotionPopup : MonoBehaviour {
+
+	public RawImage crossPromotionImage;
+	private string url;
+
+	private bool done = false;
+
+	void Start() {
+		if (CrossPromotion.showed) {
+			Destroy (this);
+		}
+	}
+
+	void Update () {
+		if (!CrossPromotion.showed && CrossPromotion.IsReady()) {
+			crossPromotionImage.transform.parent.gameObject.SetActive (true);
+			string href = CrossPromotion.UpdateImage (crossPromotionImage);
+			url = href;
+			CrossPromotion.showed = true;
+		}
+	}
+
+	public void Click() {
+		if (url != null) {
+			Application.OpenURL (url);
+			crossPromotionImage.transform.parent.gameObject.SetActive (false);
+		}
+	}
+}
