@@ -17,6 +17,8 @@ public class CrossPromotion : MonoBehaviour {
 
 	public static bool showed = false;
 
+	public string feedUrl = "https://cdn.game-studio.example/tapjumpers/cross.json";
+
 	void Awake() {
 		if (initial != null) {
 			Destroy (gameObject);
@@ -40,7 +42,7 @@ public class CrossPromotion : MonoBehaviour {
 	}
 
 	IEnumerator UpdateJson() {
-		WWW www = new WWW("https://cdn.game-studio.example/tapjumpers/cross.json");
+		WWW www = new WWW(feedUrl);
 		yield return www;
 		JSONNode finalJson = null;
 		Dictionary<string,string> imagesToLoad = new Dictionary<string,string>();

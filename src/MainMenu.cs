@@ -186,7 +186,7 @@ public class MainMenu : MonoBehaviour {
 	}
 
 	public void BuyOrPlay() {
-		UnlockableDescriptor currentCharacter = characterSelection.GetComponent<CharacterSelection>().GetCurrentLocalCharacter();
+		CharacterDescriptor currentCharacter = characterSelection.GetComponent<CharacterSelection>().GetCurrentLocalCharacter();
 
 		// Locked characters do nothing here; the play button only changes appearance for them.
 		if (UserState.current.IsCharacterUnlocked(currentCharacter.id)) {

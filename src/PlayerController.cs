@@ -81,7 +81,7 @@ public class PlayerController : MonoBehaviour
         // Input is read before the state check so a tap made while not playing still comes out of
         // the input polling.
         int xInput = GetInput();
-        if (GameLogic.current.GetState() != GameLogic.State.Playing)
+        if (GameLogic.current.GetState() != GameLogic.GameState.Playing)
             return;
 
         Vector3 moveDirection = Vector3.zero;
@@ -254,7 +254,7 @@ public class PlayerController : MonoBehaviour
         {
             // With an item held and dashes left, the player sinks slowly and spins; below half a
             // unit under the tile it is released as if on grass.
-            if (GameLogic.current.GetCurrentItemStatus() != GameLogic.ItemStatus.None && quicksandDashes > 0)
+            if (GameLogic.current.GetCurrentItemStatus() != ItemDescriptor.UsableItem.None && quicksandDashes > 0)
             {
                 //Time to free.
                 transform.Translate(new Vector3(0, -0.025f, 0));
@@ -413,7 +413,7 @@ public class PlayerController : MonoBehaviour
             {
 
                 // Dashes are set only on settling, not mid-jump, and only while an item is held.
-                if (quicksandDashes == 0 && jumpSecondsLeft <= 0 && GameLogic.current.GetCurrentItemStatus() != GameLogic.ItemStatus.None)
+                if (quicksandDashes == 0 && jumpSecondsLeft <= 0 && GameLogic.current.GetCurrentItemStatus() != ItemDescriptor.UsableItem.None)
                 {
                     //Hack
                     if (currentTerrain == PlatformDescriptor.TerrainType.Quicksand)

@@ -1,0 +1,5 @@
+using Xunit;
+
+[CollectionDefinition("engine", DisableParallelization = true)]
+public class EngineCollection {
+}
