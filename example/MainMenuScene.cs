@@ -158,6 +158,7 @@ public static class MainMenuScene {
 		// The popup script stays active; its inactive panel is the RawImage's parent, shown when a game is ready.
 		CrossPromotionPopup promotion = Obj("CrossPromotion", canvas).AddComponent<CrossPromotionPopup>();
 		Transform promotionPanel = Panel("CrossPromotionPopup", promotion.transform, false);
+		Label("MoreGames", promotionPanel, "MORE_GAMES", true);
 		Button promotionImage = Btn("CrossPromo", promotionPanel, null, promotion.Click);
 		promotion.crossPromotionImage = promotionImage.gameObject.AddComponent<RawImage>();
 		promotion.crossPromotionImage.material = new Material();

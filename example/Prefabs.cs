@@ -151,6 +151,8 @@ public static class Prefabs {
 		PlatformDescriptor ice = Platform("Ice", holder, TerrainType.Ice, false);
 		PlatformDescriptor water = Platform("Water", holder, TerrainType.Water, false);
 		water.stoppable = true;
+		// Not turned with the path: its flow stays along world -x (a turned one drifts with a stray x component).
+		water.rotable = false;
 		water.particles = splash;
 		Parts.Mesh(water.gameObject);
 		water.gameObject.AddComponent<TextureMoving>();

@@ -128,6 +128,7 @@ public static class Host {
 			Engine.Mouse(MIDDLE, true, true, false);
 			Frame();
 			Engine.Mouse(MIDDLE, false, false, true);
+			// The release frame runs the carousel's onClick; one more lets the shown screen start.
 			Frames(2);
 			break;
 		case "pause":
@@ -237,7 +238,8 @@ public static class Host {
 	}
 
 	/// <summary>
-	/// 11 rows of 11 tiles of 4x4 around the player, far row (larger z) first, x to the right. Platforms
+	/// 11 rows of 11 tiles of 4x4 around the player, far row (larger z) first, x to the right: '@' the
+	/// player, 'D' a door, 'R' a rock on a platform, a platform's terrain initial, '.' nothing. Platforms
 	/// sunk more than 3 units below the player (falling or discarded) are left out.
 	/// </summary>
 	public static string[] Map () {
@@ -264,8 +266,15 @@ public static class Host {
 					continue;
 				}
 				char c = pd.GetComponent<DoorBehaviour>() != null ? 'D' : Initial(pd.terrain);
-				if (map[z, x] != 'D') {
+				if (map[z, x] != 'D' && map[z, x] != 'R') {
 					map[z, x] = c;
+				}
+			}
+			foreach (RockBehaviour rock in root.GetComponentsInChildren<RockBehaviour>()) {
+				Vector3 q = rock.transform.position;
+				int x = Tile(q.x) - px + 5, z = Tile(q.z) - pz + 5;
+				if (x >= 0 && x <= 10 && z >= 0 && z <= 10 && q.y >= p.y - 3 && map[z, x] != 'D') {
+					map[z, x] = 'R';
 				}
 			}
 		}

@@ -369,7 +369,7 @@ public class GameLogic : MonoBehaviour {
 			existingPlatforms.Add (pd2);
 
 			// Arealdy change the speed so that the cooldown of particle positioning. Also, the cooldown of this speed doesn't create collisions.
-			if (usingItem == ItemDescriptor.UsableItem.None) {
+			if (usingItem == ItemDescriptor.UsableItem.SlowDown) {
 				pd2.ReduceSpeed ();
 			}
 

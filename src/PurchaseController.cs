@@ -61,7 +61,7 @@ public class PurchaseController : MonoBehaviour, IStoreListener
 
 	private void SetPrices()
 	{
-		PurchaseDescriptor[] descriptors = GetComponentsInChildren<PurchaseDescriptor> ();
+		PurchaseDescriptor[] descriptors = GetComponentsInChildren<PurchaseDescriptor> (true);
 		foreach (PurchaseDescriptor p in descriptors) {
 			p.SetPrice ( m_StoreController.products.WithID (p.productId).metadata.localizedPriceString );
 			p.SetAction( (string id) => {
