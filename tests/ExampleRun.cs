@@ -50,6 +50,60 @@ static class ExampleRun {
 		return m.Count > 0 ? m[m.Count - 1].Groups[1].Value : null;
 	}
 
+	/// <summary>
+	/// Starts the example for commands sent one at a time, each answer read before the next is sent.
+	/// </summary>
+	public static Session Start(string dataDir) {
+		return new Session(dataDir);
+	}
+
+	public class Session : IDisposable {
+		Process p;
+		public System.Text.StringBuilder all = new System.Text.StringBuilder();
+
+		public Session(string dataDir) {
+			ProcessStartInfo info = new ProcessStartInfo("dotnet") {
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				UseShellExecute = false,
+				WorkingDirectory = dataDir
+			};
+			info.ArgumentList.Add(typeof(Host).Assembly.Location);
+			info.ArgumentList.Add(dataDir);
+			p = Process.Start(info);
+		}
+
+		/// <summary>
+		/// Sends the commands and returns what they printed (an unknown command marks the end).
+		/// </summary>
+		public string Send(params string[] commands) {
+			p.StandardInput.Write(string.Join("\n", commands) + "\nend-of-commands\n");
+			p.StandardInput.Flush();
+			System.Text.StringBuilder got = new System.Text.StringBuilder();
+			string line;
+			while ((line = p.StandardOutput.ReadLine()) != null && line != "unknown command: end-of-commands") {
+				got.AppendLine(line);
+			}
+			all.Append(got);
+			return got.ToString();
+		}
+
+		/// <summary>
+		/// The map of the last show: rows far to near, the player at the middle (row 5, column 5).
+		/// </summary>
+		public string[] Map() {
+			string[] lines = Send("show").Split('\n');
+			return lines.Length > 12 ? lines[(lines.Length - 12)..(lines.Length - 1)] : new string[0];
+		}
+
+		public void Dispose() {
+			p.StandardInput.Write("quit\n");
+			p.StandardInput.Close();
+			p.WaitForExit(60000);
+			p.Dispose();
+		}
+	}
+
 	public static void SaveState(string dataDir, string json) {
 		File.WriteAllText(Path.Combine(dataDir, "userstate.json"), json);
 	}
