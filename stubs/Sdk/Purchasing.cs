@@ -1,6 +1,7 @@
 // Stand-in for the Unity IAP SDK (UnityEngine.Purchasing): a store that offers the products the builder
-// added (available, no price to quote) and answers on a later frame. A purchase fails, unpaid, unless a
-// test's own code has called StandardPurchasingModule.PayInTests(true); then it is paid and processed.
+// added (available, no price to quote) and answers a purchase on
+// the frame after next, as a store's dialog takes a moment. A purchase fails, unpaid, unless a test's own
+// code has called StandardPurchasingModule.PayInTests(true); then it is paid and processed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -124,7 +125,7 @@ namespace UnityEngine.Purchasing {
 
 		public void InitiatePurchase (Product product) {
 			bool paid = StandardPurchasingModule.pays;
-			Engine.Later(() => {
+			Engine.Later(() => Engine.Later(() => {
 				if (!paid) {
 					listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 					return;
@@ -132,7 +133,7 @@ namespace UnityEngine.Purchasing {
 				product.transactionID = "T" + (++transactions);
 				product.receipt = "{\"Store\":\"" + StandardPurchasingModule.StoreName + "\",\"TransactionID\":\"" + product.transactionID + "\",\"ProductID\":\"" + product.definition.storeSpecificId + "\"}";
 				listener.ProcessPurchase(new PurchaseEventArgs(product));
-			});
+			}));
 		}
 
 		public T GetExtension<T> () where T : IStoreExtension { return this is T ? (T)(object)this : default(T); }
