@@ -11,6 +11,8 @@ public static class GameScene {
 	public static void Build () {
 		Localization();
 		Obj("AudioCenter").AddComponent<AudioCenter>();
+		// Started before the run's scripts so their sound loading lines reach its console.
+		DebugUI debug = Obj("DebugUI").AddComponent<DebugUI>();
 		Obj("PauseHandler").AddComponent<PauseHandler>();
 		GameObject lights = Lights();
 
@@ -106,5 +108,7 @@ public static class GameScene {
 		logic.tutorialScreen = tutorial.gameObject;
 		Label("Message", tutorial, "TUTORIAL", true);
 		Btn("OK", tutorial, "OK", logic.CloseTutorial);
+
+		debug.consoleText = Label("Console", canvas, string.Empty);
 	}
 }

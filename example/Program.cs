@@ -239,8 +239,9 @@ public static class Host {
 
 	/// <summary>
 	/// 11 rows of 11 tiles of 4x4 around the player, far row (larger z) first, x to the right: '@' the
-	/// player, 'D' a door, 'R' a rock on a platform, a platform's terrain initial, '.' nothing. Platforms
-	/// sunk more than 3 units below the player (falling or discarded) are left out.
+	/// player, 'D' a door, 'R' a rock on a platform, an item on a platform (U usable, C coin, H hourglass,
+	/// B bad luck), a platform's terrain initial, '.' nothing. Platforms sunk more than 3 units below the
+	/// player (falling or discarded) are left out.
 	/// </summary>
 	public static string[] Map () {
 		PlayerController player = PlayerController.current;
@@ -275,6 +276,13 @@ public static class Host {
 				int x = Tile(q.x) - px + 5, z = Tile(q.z) - pz + 5;
 				if (x >= 0 && x <= 10 && z >= 0 && z <= 10 && q.y >= p.y - 3 && map[z, x] != 'D') {
 					map[z, x] = 'R';
+				}
+			}
+			foreach (ItemDescriptor item in root.GetComponentsInChildren<ItemDescriptor>()) {
+				Vector3 q = item.transform.position;
+				int x = Tile(q.x) - px + 5, z = Tile(q.z) - pz + 5;
+				if (x >= 0 && x <= 10 && z >= 0 && z <= 10 && q.y >= p.y - 3) {
+					map[z, x] = "UCHB"[(int)item.itemType];
 				}
 			}
 		}

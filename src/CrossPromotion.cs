@@ -70,6 +70,10 @@ public class CrossPromotion : MonoBehaviour {
 				}
 				WWW wwwImage = new WWW(kv.Value);
 				yield return wwwImage;
+				if (wwwImage.error != null) {
+					Debug.Log ("CrossPromotion: Error loading image " + kv.Key + ": " + wwwImage.error);
+					yield break;
+				}
 				FileStream file = File.Open (imagePath, FileMode.Create);
 				file.Write (wwwImage.bytes, 0, wwwImage.bytes.Length);
 				file.Close ();

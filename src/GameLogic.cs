@@ -814,6 +814,10 @@ public class GameLogic : MonoBehaviour {
 
 		finalLevel.text = string.Format (LocalizationSupport.dictionary ["GAME_DEATH_LEVEL"], level);
 
+		if (PlayerController.current.GetPlatformId () > maxPlatforms) {
+			maxPlatforms = PlayerController.current.GetPlatformId ();
+		}
+
 		// maxPlatforms is a zero-based platform id, so the count reported is maxPlatforms + 1.
 		if (level > UserState.current.best) {
 			UserState.current.best = level;
@@ -848,15 +852,11 @@ public class GameLogic : MonoBehaviour {
 
 		LeaderBoardController.SendScore (maxPlatforms + 1, "YOUR_LEADERBOARD_ID");
 
-		if (PlayerController.current.GetPlatformId () > maxPlatforms) {
-			maxPlatforms = PlayerController.current.GetPlatformId ();
-		}
-
 		platformsJumped.text = string.Format (LocalizationSupport.dictionary ["GAME_PLATFORMS_JUMPED"], maxPlatforms + 1);
 
 		// No interstitial is requested after a rewarded video has been watched this run.
 		if (!videoWasWatched) {
-			FyberController.RequestInterstitial (null);
+			FyberController.RequestInterstitial (() => {});
 		}
 	}
 
