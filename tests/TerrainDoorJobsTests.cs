@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -72,9 +71,14 @@ public class TerrainDoorJobsTests {
 		}
 
 		public void Dispose () {
-			p.StandardInput.Write("quit\n");
-			p.StandardInput.Close();
-			p.WaitForExit(10000);
+			try {
+				p.StandardInput.Write("quit\n");
+				p.StandardInput.Close();
+			} catch (Exception) {
+			}
+			if (!p.WaitForExit(10000)) {
+				p.Kill();
+			}
 		}
 	}
 
@@ -92,7 +96,7 @@ public class TerrainDoorJobsTests {
 			using (Play frog = new Play("frog", 98)) {
 				string d = frog.To("R");
 				Assert.Equal('R', Ahead(frog.Map(d, "wait 1"), d));
-				Assert.False(frog.Dead(frog.To("m"), "wait 2.6"), "mud broke under the frog");
+				Assert.False(frog.Dead(frog.To("m"), "wait 3"), "mud broke under the frog");
 				// Water reached by a right jump carries the frog back onto the tile it came from.
 				d = frog.To("w", (m, j) => j == "right");
 				Assert.Equal('w', frog.Map(d, "wait 1")[5][6]);
@@ -120,7 +124,7 @@ public class TerrainDoorJobsTests {
 				// With its first item (slow down on this seed) in use, quicksand holds the owl for two taps;
 				// the third gets it out.
 				string on = Path(owl.Map("click Item", owl.To("q"), "wait 0.6"));
-				Assert.NotEqual('q', Behind(owl.Map(on, on), on));
+				Assert.NotEqual('q', Behind(owl.Map(on, on, "wait 0.6"), on));
 				Assert.Equal('q', Behind(owl.Map(on, "wait 0.6"), on));
 				owl.Do("wait 4");
 				Assert.True(owl.Dead(owl.To("n"), "wait 3"), "a crumbling platform held the owl");
@@ -144,7 +148,9 @@ public class TerrainDoorJobsTests {
 			Assert.InRange(Seconds(after) - Seconds(before), 4, 5);
 			Assert.DoesNotContain('D', string.Concat(Rows(after)));
 			string on = Path(Rows(after));
-			Assert.Equal('D', Behind(play.Map(on, "wait 0.6"), on));
+			string o = play.Show(on, "wait 2");
+			Assert.Equal('D', Behind(Rows(o), on));
+			Assert.DoesNotContain("GameOver:", o);
 		}
 	}
 
