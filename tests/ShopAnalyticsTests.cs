@@ -49,8 +49,8 @@ public class ShopAnalyticsTests {
 		Assert.True(UserState.current.purchase);
 		Assert.Equal("3000", ExampleRun.LastText(output.ToString(), "Coins"));
 		Assert.Equal("X3000", ExampleRun.LastText(output.ToString(), "CoinsAmount"));
-		Assert.Equal(1, Regex.Matches(logs.ToString(), "facebook purchase 0 \\{productId=coins_3000, ").Count);
-		Assert.Equal(1, Regex.Matches(logs.ToString(), "deltadna transaction IAP - coins_3000 \\{transactionType=PURCHASE, ").Count);
+		Assert.Single(Regex.Matches(logs.ToString(), "facebook purchase 0 \\{productId=coins_3000, "));
+		Assert.Single(Regex.Matches(logs.ToString(), "deltadna transaction IAP - coins_3000 \\{transactionType=PURCHASE, "));
 	}
 
 	[Fact]
