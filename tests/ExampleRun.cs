@@ -104,6 +104,21 @@ static class ExampleRun {
 		}
 	}
 
+	/// <summary>
+	/// The saved state's JSON.
+	/// </summary>
+	public static string State(string dataDir) {
+		return File.ReadAllText(Path.Combine(dataDir, "userstate.json"));
+	}
+
+	/// <summary>
+	/// A timer text such as 1:28 in seconds.
+	/// </summary>
+	public static int Seconds(string timer) {
+		string[] parts = timer.Split(':');
+		return int.Parse(parts[0]) * 60 + int.Parse(parts[1]);
+	}
+
 	public static void SaveState(string dataDir, string json) {
 		File.WriteAllText(Path.Combine(dataDir, "userstate.json"), json);
 	}

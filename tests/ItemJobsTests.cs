@@ -34,11 +34,6 @@ public class ItemJobsTests {
 		return Regex.Match(show, @"^[.A-Za-z]{5}@[.A-Za-z]{5}$", RegexOptions.Multiline).Value;
 	}
 
-	static int Seconds(string timer) {
-		string[] parts = timer.Split(':');
-		return int.Parse(parts[0]) * 60 + int.Parse(parts[1]);
-	}
-
 	[Fact]
 	public void CoinAddsOne_TwoWithCatsLuck_HourglassAddsTimeGained() {
 		// Seed 12: the hourglass is on the sixth platform, a coin on the eighth.

@@ -9,10 +9,6 @@ using static ExampleRun;
 /// MainMenu jobs 2, 3, 4, 6, 7, 8 and 9, each run from the start on typed commands.
 /// </summary>
 public class MenuJobsTests {
-	static string State(string dir) {
-		return File.ReadAllText(Path.Combine(dir, "userstate.json"));
-	}
-
 	[Fact]
 	public void Swipe_ShowsNextCharacterLocked_TapOpensDetails_BackReturns() {
 		string dir = NewDataDir();

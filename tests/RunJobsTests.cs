@@ -14,10 +14,6 @@ public class RunJobsTests {
 	// Falls off the start platform: the first platform always spawns to its right.
 	static readonly string[] DIE = { "left", "wait 3" };
 
-	static string State(string dir) {
-		return File.ReadAllText(Path.Combine(dir, "userstate.json"));
-	}
-
 	/// <summary>Jumps after `seed 12`: r right, l left, w a 3 s wait at a door.</summary>
 	static IEnumerable<string> Jumps(string path) {
 		return path.SelectMany(c => c == 'w' ? new[] { "wait 3" } : new[] { c == 'r' ? "right" : "left", "wait 0.6" });
@@ -25,11 +21,6 @@ public class RunJobsTests {
 
 	static string Map(string show) {
 		return string.Join("\n", Regex.Matches(show, @"^[.@A-Za-z]{11}$", RegexOptions.Multiline).Select(m => m.Value));
-	}
-
-	static int Seconds(string timer) {
-		string[] parts = timer.Split(':');
-		return int.Parse(parts[0]) * 60 + int.Parse(parts[1]);
 	}
 
 	[Fact]

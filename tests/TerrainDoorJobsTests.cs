@@ -155,8 +155,7 @@ public class TerrainDoorJobsTests {
 	}
 
 	static int Seconds (string output) {
-		string[] t = ExampleRun.LastText(output, "Timer").Split(':');
-		return int.Parse(t[0]) * 60 + int.Parse(t[1]);
+		return ExampleRun.Seconds(ExampleRun.LastText(output, "Timer"));
 	}
 
 	static char Ahead (string[] m, string jump) {

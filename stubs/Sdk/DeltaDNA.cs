@@ -1,4 +1,4 @@
-// Stand-in for the DeltaDNA analytics SDK (DeltaDNA): once started, DDNA.Instance records each event or
+// Stand-in for the DeltaDNA analytics SDK (DeltaDNA): DDNA.Instance records each event or
 // transaction by logging it with its parameters (key=value, in insertion order) instead of sending it.
 using System;
 using System.Collections;
@@ -10,22 +10,16 @@ using UnityEngine;
 namespace DeltaDNA {
 	public class DDNA {
 		static DDNA instance;
-		bool started;
 
 		public static DDNA Instance { get { return instance ?? (instance = new DDNA()); } }
 
 		public string ClientVersion { get; set; }
 
 		public void StartSDK (string envKey, string collectURL, string engageURL, string userID = null) {
-			started = true;
 			Debug.Log("deltadna started " + (userID == null ? "without user" : "for user " + userID) + ", client " + ClientVersion);
 		}
 
 		public void RecordEvent (GameEvent gameEvent) {
-			if (!started) {
-				Debug.Log("deltadna not started, dropped " + gameEvent.Name);
-				return;
-			}
 			Debug.Log("deltadna " + gameEvent.Kind + " " + gameEvent.Name + " " + Text(gameEvent.parameters));
 		}
 

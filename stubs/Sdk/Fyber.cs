@@ -11,7 +11,6 @@ namespace FyberPlugin {
 	public class Settings { }
 
 	public class Fyber {
-		internal static bool started;
 		readonly string appId;
 		string securityToken;
 
@@ -22,7 +21,6 @@ namespace FyberPlugin {
 		public Fyber WithSecurityToken (string token) { securityToken = token; return this; }
 
 		public Settings Start () {
-			started = true;
 			Debug.Log("fyber: started app " + appId + (string.IsNullOrEmpty(securityToken) ? " without" : " with") + " security token");
 			return new Settings();
 		}
@@ -31,22 +29,22 @@ namespace FyberPlugin {
 	}
 
 	public static class FyberCallback {
+		// The stand-in never fails, so NativeError and RequestFail are never raised.
+#pragma warning disable 0067
 		public static event Action<string> NativeError;
 		public static event Action<Ad> AdAvailable;
 		public static event Action<RequestError> RequestFail;
 		public static event Action<Ad> AdStarted;
 		public static event Action<AdResult> AdFinished;
+#pragma warning restore 0067
 
-		internal static void Error (string message) { if (NativeError != null) NativeError(message); }
 		internal static void Available (Ad ad) { if (AdAvailable != null) AdAvailable(ad); }
-		internal static void Fail (RequestError error) { if (RequestFail != null) RequestFail(error); }
 		internal static void Started (Ad ad) { if (AdStarted != null) AdStarted(ad); }
 		internal static void Finished (AdResult result) { if (AdFinished != null) AdFinished(result); }
 	}
 
 	public class RequestError {
 		public string Description { get; private set; }
-		internal RequestError (string description) { Description = description; }
 	}
 
 	public class AdResult {
@@ -57,18 +55,12 @@ namespace FyberPlugin {
 	}
 
 	public class Ad {
-		bool shown;
 		public AdFormat AdFormat { get; private set; }
 
 		internal Ad (AdFormat format) { AdFormat = format; }
 
 		public void Start () {
 			string what = Fyber.Describe(AdFormat);
-			if (shown) {
-				Engine.Later(() => FyberCallback.Error("fyber: " + what + " already shown"));
-				return;
-			}
-			shown = true;
 			Engine.Later(() => {
 				Debug.Log("fyber: " + what + " started");
 				FyberCallback.Started(this);
@@ -89,10 +81,6 @@ namespace FyberPlugin {
 			string what = Fyber.Describe(format);
 			Debug.Log("fyber: " + what + " requested");
 			Engine.Later(() => {
-				if (!Fyber.started) {
-					FyberCallback.Fail(new RequestError("fyber not started"));
-					return;
-				}
 				Debug.Log("fyber: " + what + " available");
 				FyberCallback.Available(new Ad(format));
 			});

@@ -106,10 +106,6 @@ namespace UnityEngine.Purchasing {
 		public static void Initialize (IStoreListener listener, ConfigurationBuilder builder) {
 			List<Product> products = builder.definitions.ConvertAll(d => new Product(d));
 			Engine.Later(() => {
-				if (products.Count == 0) {
-					listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
-					return;
-				}
 				Store store = new Store(listener, products);
 				listener.OnInitialized(store, store);
 			});
