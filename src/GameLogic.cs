@@ -861,12 +861,13 @@ public class GameLogic : MonoBehaviour {
 	}
 
 	public void WatchAdForResurrection() {
-		// The first callback revives the player and the second logs the watch and requests a new
-		// video.
-		FyberController.ShowVideo(() => 
-			Resurrect(),
-		() => {
+		// The first callback logs the watch and revives the player; the second hides the button and
+		// requests a new video.
+		FyberController.ShowVideo(() => {
 			AnalyticsController.instance.LogEvent ("watchedAdForExtraLife");
+			Resurrect();
+		},
+		() => {
 			watchAddButton.gameObject.SetActive(false);
 			FyberController.RequestRewardedVideo(() => {
 				watchAddButton.gameObject.SetActive(true);

@@ -22,13 +22,17 @@ public class CrossPromotionDebugTests {
 		File.WriteAllBytes(Path.Combine(root, "a.png"), new byte[] { 1, 2, 3 });
 		string img = new Uri(Path.Combine(root, "a.png")).AbsoluteUri;
 		string good = Feed(root, "cross.json", "{\"games\":[{\"id\":\"a\",\"img\":\"" + img + "\",\"href\":\"https://a.test/a\"},"
-			+ "{\"id\":\"x/../../evil\",\"img\":\"" + img + "\",\"href\":\"https://a.test/evil\"}]}");
+			+ "{\"id\":\"x/../../evil\",\"img\":\"" + img + "\",\"href\":\"https://a.test/evil\"},"
+			+ "{\"id\":\"c\",\"img\":\"" + img + "\"}]}");
 		string data = DataDir(root);
-		string output = ExampleRun.RunWithFeed(data, good, "wait 0.2", "show", "click CrossPromo", "show");
+		string output = ExampleRun.RunWithFeed(data, good, "seed 1", "wait 0.2", "show", "click CrossPromo", "show");
 		Assert.Equal(File.ReadAllText(Path.Combine(root, "cross.json")), File.ReadAllText(Path.Combine(data, "cp.json")));
 		Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(data, "cp_a")));
 		Assert.Contains("log: CrossPromotion: Invalid image id x/../../evil. Skipping.", output);
 		Assert.False(File.Exists(Path.Combine(root, "evil")));
+		// A game without "href" is kept; the others are still shown.
+		Assert.True(File.Exists(Path.Combine(data, "cp_c")));
+		Assert.DoesNotContain("Exception", output);
 		string[] shows = output.Split("== MainMenu");
 		Assert.Contains("MoreGames:", shows[1]);
 		Assert.Contains("log: open url https://a.test/a", shows[1]);
@@ -38,7 +42,9 @@ public class CrossPromotionDebugTests {
 		string missing = new Uri(Path.Combine(root, "missing.json")).AbsoluteUri;
 		output = ExampleRun.RunWithFeed(data, missing, "show", "click CrossPromo", "wait 0.2");
 		Assert.Contains("log: Parsed stored json", output);
-		Assert.Contains("log: open url https://a.test/a", output);
+		Assert.DoesNotContain("Exception", output);
+		// The first frame picks one of the two shown games before any seed can be typed.
+		Assert.Matches("(?m)^log: open url (https://a.test/a)?$", output);
 		Assert.Contains("log: Error loading cross promotion file", output);
 
 		string bad = Feed(root, "bad.json", "{\"games\":");

@@ -76,6 +76,8 @@ public class RunJobsTests {
 		Assert.Contains("fyber: interstitial available", o);
 		Assert.Null(LastText(shows[3], "GameOver"));
 		Assert.True(Seconds(LastText(shows[3], "Timer")) >= Seconds(LastText(shows[1], "Timer")) + 12);
+		Assert.Single(Regex.Matches(o, "log: facebook event watchedAdForExtraLife "));
+		Assert.Single(Regex.Matches(o, "log: deltadna event watchedAdForExtraLife "));
 		// Still playing after a jump from the platform it was put back on.
 		Assert.Null(LastText(shows[4], "GameOver"));
 		Assert.Equal("Game over", LastText(shows[5], "GameOver"));

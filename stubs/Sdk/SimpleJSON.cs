@@ -1,5 +1,6 @@
 // Stand-in for the SimpleJSON library (SimpleJSON): JSON.Parse and a read-only JSONNode, with the parsing
-// handed on to System.Text.Json. A missing key reads as null; text that is not JSON throws.
+// handed on to System.Text.Json. A missing key reads as a node with an empty Value and
+// no Children, whose cast to string is null; text that is not JSON throws.
 using System.Collections.Generic;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -22,7 +23,7 @@ namespace SimpleJSON {
 			get {
 				JsonObject obj = node as JsonObject;
 				JsonNode value;
-				return obj != null && obj.TryGetPropertyValue(key, out value) ? Wrap(value) : null;
+				return obj != null && obj.TryGetPropertyValue(key, out value) ? Wrap(value) : new JSONNode(null);
 			}
 		}
 
@@ -34,10 +35,10 @@ namespace SimpleJSON {
 		}
 
 		// A string's own text; numbers, booleans, objects and arrays as their JSON text.
-		public string Value { get { return node.GetValueKind() == JsonValueKind.String ? node.GetValue<string>() : node.ToJsonString(); } }
+		public string Value { get { return node == null ? "" : node.GetValueKind() == JsonValueKind.String ? node.GetValue<string>() : node.ToJsonString(); } }
 
-		public static implicit operator string (JSONNode n) { return ReferenceEquals(n, null) ? null : n.Value; }
+		public static implicit operator string (JSONNode n) { return ReferenceEquals(n, null) || n.node == null ? null : n.Value; }
 
-		public override string ToString () { return node.ToJsonString(); }
+		public override string ToString () { return node == null ? "" : node.ToJsonString(); }
 	}
 }
