@@ -39,6 +39,6 @@ namespace SimpleJSON {
 
 		public static implicit operator string (JSONNode n) { return ReferenceEquals(n, null) || n.node == null ? null : n.Value; }
 
-		public override string ToString () { return node == null ? "" : node.ToJsonString(); }
+		public override string ToString () { return node.ToJsonString(); }
 	}
 }
