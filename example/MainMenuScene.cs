@@ -161,7 +161,6 @@ public static class MainMenuScene {
 		Label("MoreGames", promotionPanel, "MORE_GAMES", true);
 		Button promotionImage = Btn("CrossPromo", promotionPanel, null, promotion.Click);
 		promotion.crossPromotionImage = promotionImage.gameObject.AddComponent<RawImage>();
-		promotion.crossPromotionImage.material = new Material();
 		Btn("Close", promotionPanel, "CLOSE", () => promotionPanel.gameObject.SetActive(false));
 
 		debug.consoleText = Label("Console", canvas, string.Empty);

@@ -195,6 +195,10 @@ public static class Host {
 		if (text != null && text.enabled) {
 			writer.WriteLine(t.name + ": " + (text.text ?? string.Empty).TrimEnd('\n'));
 		}
+		RawImage image = t.GetComponent<RawImage>();
+		if (image != null && image.enabled && image.texture != null) {
+			writer.WriteLine(t.name + ": [image]");
+		}
 		for (int i = 0; i < t.childCount; i++) {
 			ShowTexts(t.GetChild(i), writer);
 		}

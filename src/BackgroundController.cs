@@ -27,6 +27,8 @@ public class BackgroundController : MonoBehaviour {
 		front.sprite = back.sprite;
 		back.color = color;
 		back.sprite = sprite;
+		// The previous fade left the front's renderer alpha at 0; it starts opaque again.
+		front.canvasRenderer.SetAlpha(1.0f);
 		front.CrossFadeAlpha(0, duration, false);
 	}
 }

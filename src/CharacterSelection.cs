@@ -27,7 +27,7 @@ public class CharacterSelection : MonoBehaviour {
 
 	private bool enabled = true;
 
-	private Vector2 limits = new Vector2(Screen.height * 0.25f, Screen.height * 0.7f);
+	private Vector2 limits;
 
 	private float firstX;
 	private float prevX;
@@ -37,6 +37,7 @@ public class CharacterSelection : MonoBehaviour {
 	private bool moving = false;
 
 	void Start () {
+		limits = new Vector2(Screen.height * 0.25f, Screen.height * 0.7f);
 		startPosition = transform.position;
 		ShowCharacters ();
 	}

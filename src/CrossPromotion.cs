@@ -119,7 +119,7 @@ public class CrossPromotion : MonoBehaviour {
 		Texture2D tex = new Texture2D(2,2);
 		byte[] bytes = File.ReadAllBytes (ImagePath (initial.availableGames [rnd].Key));
 		tex.LoadImage (bytes);
-		image.material.mainTexture = tex;
+		image.texture = tex;
 		return initial.availableGames [rnd].Value;
 	}
 }

@@ -4,8 +4,8 @@ using DeltaDNA;
 
 public class DeltaDNAAnalyitics : AnalyticsExtension {
 	public const string ENVIRONMENT_KEY = "YOUR_DELTADNA_ENVIRONMENT_KEY";
-	public const string COLLECT_URL = "http://collectYOUR_ACCOUNT_ID.deltadna.net/collect/api";
-	public const string ENGAGE_URL = "http://engageYOUR_ACCOUNT_ID.deltadna.net";
+	public const string COLLECT_URL = "https://collectYOUR_ACCOUNT_ID.deltadna.net/collect/api";
+	public const string ENGAGE_URL = "https://engageYOUR_ACCOUNT_ID.deltadna.net";
 	public const string ENGAGE_TEST_URL = "http://www.deltadna.net/qa/engage";
 
 	static DeltaDNAAnalyitics instance;

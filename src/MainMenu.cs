@@ -102,13 +102,11 @@ public class MainMenu : MonoBehaviour {
 
 		machinePriceText.text = "X"+machinePrice;
 
-		// Activates both screens once so their Awake and Start run before first use; the screen
-		// assignment below then hides them again.
+		// Activates both screens once so their Awake and Start run before first use; each hides
+		// itself again (WorldsController in Awake, PurchaseController in Start).
 		worldsScreen.SetActive(true);
 		shopScreen.SetActive(true);
 
-		// Must follow the activations above, otherwise the worlds and shop screens would stay
-		// visible alongside the main one.
 		this.screen = mainScreen;
 
 		CheckPopUps();

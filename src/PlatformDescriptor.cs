@@ -134,7 +134,7 @@ public class PlatformDescriptor : MonoBehaviour {
 
 		TextureMoving[] allMovings = GetComponentsInChildren<TextureMoving>();
 		foreach (TextureMoving tm in allMovings)
-			tm.ChangeSpeed(0.5f);
+			tm.ChangeSpeed(tm.speed * 0.5f);
 
 		speed = 0.5f;
 	}
@@ -158,19 +158,18 @@ public class PlatformDescriptor : MonoBehaviour {
 
 
 	/// <summary>
-	/// Multiplies by 5, which undoes only ReduceSpeed; from the 0.5 state animators end at 2.5
-	/// times their base.
+	/// Divides by the current state's factor, which undoes either StopPlatform or ReduceSpeed.
 	/// </summary>
 	public void RestoreSpeed() {
 		if (speed == 1.0f)
 			return;
 		Animator[] allAnimators = GetComponentsInChildren<Animator>();
 		foreach (Animator a in allAnimators)
-			a.speed *= 5f;
+			a.speed /= speed;
 
 		TextureMoving[] tm = GetComponentsInChildren<TextureMoving>();
 		foreach (TextureMoving tmi in tm)
-			tmi.ChangeSpeed(tmi.speed * 5.0f);
+			tmi.ChangeSpeed(tmi.speed / speed);
 
 		speed = 1.0f;
 	}

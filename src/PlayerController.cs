@@ -43,12 +43,13 @@ public class PlayerController : MonoBehaviour
     /// Touches below the lowest 12% of the screen are ignored so on-screen buttons there do not
     /// trigger jumps.
     /// </summary>
-    float bottomSpace = Screen.height * 0.12f;
+    float bottomSpace;
 
 
     // Use this for initialization
     void Start()
     {
+        bottomSpace = Screen.height * 0.12f;
         controller = gameObject.GetComponent<CharacterController>();
         GameObject cc;
         if (UserState.character)

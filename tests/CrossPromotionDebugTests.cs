@@ -35,6 +35,7 @@ public class CrossPromotionDebugTests {
 		Assert.DoesNotContain("Exception", output);
 		string[] shows = output.Split("== MainMenu");
 		Assert.Contains("MoreGames:", shows[1]);
+		Assert.Contains("CrossPromo: [image]", shows[1]);
 		Assert.Contains("log: open url https://a.test/a", shows[1]);
 		Assert.DoesNotContain("MoreGames:", shows[2]);
 

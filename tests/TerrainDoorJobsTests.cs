@@ -133,6 +133,22 @@ public class TerrainDoorJobsTests {
 	}
 
 	/// <summary>
+	/// A stopped tile (the penguin on water) runs its animations and flowing texture at their own speed once
+	/// restored (the end of a slow-down).
+	/// </summary>
+	[Fact]
+	public void StoppedTileRestoresItsOwnSpeeds () {
+		PlatformDescriptor water = new UnityEngine.GameObject("Water").AddComponent<PlatformDescriptor>();
+		UnityEngine.Animator animator = water.gameObject.AddComponent<UnityEngine.Animator>();
+		TextureMoving flow = water.gameObject.AddComponent<TextureMoving>();
+		water.StopPlatform();
+		Assert.Equal(0.25f, flow.speed);
+		water.RestoreSpeed();
+		Assert.Equal(1f, animator.speed);
+		Assert.Equal(0.5f, flow.speed);
+	}
+
+	/// <summary>
 	/// Job 14: the fork at the level's end has a door on each branch; landing on one drops the rest, adds a
 	/// level and timeGainedPerLevel (5 s, less the jump's drain), and the path goes on from the door.
 	/// </summary>

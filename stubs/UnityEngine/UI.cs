@@ -1,9 +1,16 @@
-// Stand-in for Unity's UnityEngine.UI (Graphic, Text, Image, RawImage, Button) and UnityEngine.Events
+// Stand-in for Unity's UnityEngine.UI (Graphic, Text, Image, RawImage, Button), CanvasRenderer and UnityEngine.Events
 // (UnityEvent, UnityAction). Nothing is drawn: graphics only keep their values, and a cross-fade sets its
 // end value at once. UnityEvent keeps its listeners as Unity keeps persistent ones (Instantiate copies them).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
+
+namespace UnityEngine {
+	public class CanvasRenderer : Component {
+		float alpha = 1;
+		public void SetAlpha (float alpha) { this.alpha = alpha; }
+	}
+}
 
 namespace UnityEngine.UI {
 	public class Graphic : Behaviour {
@@ -13,7 +20,8 @@ namespace UnityEngine.UI {
 		public void CrossFadeColor (Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) {
 			color = new Color(targetColor.r, targetColor.g, targetColor.b, useAlpha ? targetColor.a : color.a);
 		}
-		public void CrossFadeAlpha (float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
+		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
+		public void CrossFadeAlpha (float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
 	}
 	public class Text : Graphic {
 		public string text = "";
