@@ -84,7 +84,7 @@ public class MainMenu : MonoBehaviour {
 		LeaderBoardController.Start(delegate () {
 			AnalyticsController.Start();
 			FacebookAnalytics.Start();
-			DeltaDNAAnalyitics.Start();
+			DeltaDNAAnalytics.Start();
 		});
 
 		UpdateCoins();

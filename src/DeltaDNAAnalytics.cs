@@ -2,13 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using DeltaDNA;
 
-public class DeltaDNAAnalyitics : AnalyticsExtension {
+public class DeltaDNAAnalytics : AnalyticsExtension {
 	public const string ENVIRONMENT_KEY = "YOUR_DELTADNA_ENVIRONMENT_KEY";
 	public const string COLLECT_URL = "https://collectYOUR_ACCOUNT_ID.deltadna.net/collect/api";
 	public const string ENGAGE_URL = "https://engageYOUR_ACCOUNT_ID.deltadna.net";
 	public const string ENGAGE_TEST_URL = "http://www.deltadna.net/qa/engage";
 
-	static DeltaDNAAnalyitics instance;
+	static DeltaDNAAnalytics instance;
 
 	static bool initializing;
 
@@ -41,7 +41,7 @@ public class DeltaDNAAnalyitics : AnalyticsExtension {
 
 			// Registration happens only after StartSDK returns, so events logged earlier reach no
 			// DeltaDNA extension.
-			instance = new DeltaDNAAnalyitics();
+			instance = new DeltaDNAAnalytics();
 			AnalyticsController.Register(instance);
 		}
 	}
