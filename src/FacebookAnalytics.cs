@@ -49,7 +49,7 @@ public class FacebookAnalytics : AnalyticsExtension {
 		store = "GOOGLE";
 
 		// The amount is sent as the localized price, not in minor units as DeltaDNA receives it.
-		float logPurchaseAmout = (float)args.purchasedProduct.metadata.localizedPrice;
+		float logPurchaseAmount = (float)args.purchasedProduct.metadata.localizedPrice;
 		string logPurchaseCurrency = args.purchasedProduct.metadata.isoCurrencyCode;
 		var parameters = new Dictionary<string, object>();
 		parameters.Add("productId", args.purchasedProduct.definition.id);
@@ -57,6 +57,6 @@ public class FacebookAnalytics : AnalyticsExtension {
 		parameters.Add("transactionId", args.purchasedProduct.transactionID);
 		parameters.Add("receipt", args.purchasedProduct.receipt);
 		parameters.Add("server", store);
-		FB.LogPurchase(logPurchaseAmout, logPurchaseCurrency, parameters);
+		FB.LogPurchase(logPurchaseAmount, logPurchaseCurrency, parameters);
 	}
 }

@@ -131,17 +131,17 @@ public class GameLogic : MonoBehaviour {
 		foreach (GameObject go in platforms) {
 			PlatformDescriptor pd = go.GetComponent<PlatformDescriptor> ();
 
-			Dictionary<PlatformDescriptor.WorldType, List<GameObject>> dictionarie;
+			Dictionary<PlatformDescriptor.WorldType, List<GameObject>> dictionary;
 			if (pd.safe) {
-				dictionarie = safeDictionary;
+				dictionary = safeDictionary;
 			} else {
-				dictionarie = obstacleDictionary;
+				dictionary = obstacleDictionary;
 			}
 
 			foreach (PlatformDescriptor.WorldType worldType in pd.worlds) {
-				dictionarie [worldType].Add (go);
+				dictionary [worldType].Add (go);
 			}
-			dictionarie [PlatformDescriptor.WorldType.Any].Add (go);
+			dictionary [PlatformDescriptor.WorldType.Any].Add (go);
 		}
 
 		nextSpawnTime = Time.time + 0.4f;
@@ -429,13 +429,13 @@ public class GameLogic : MonoBehaviour {
 		}
 
 		{
-			int discar = 0;
+			int discarded = 0;
 
 			foreach(PlatformDescriptor pd in existingPlatforms) {
 				// A platform is discarded once the player has passed more than three platforms
 				// beyond it; with passed = 10, numbers 0 to 6 go and 7 stays.
 				if (pd.number + 3 < passed) {
-					discar += 1;
+					discarded += 1;
 					pd.MarkToDestroy ();
 				} else {
 					// existingPlatforms is kept in spawn order, so the scan stops at the first
@@ -447,7 +447,7 @@ public class GameLogic : MonoBehaviour {
 
 			// Removal happens after the loop because the list cannot be modified while it is being
 			// enumerated.
-			existingPlatforms.RemoveRange (0, discar);
+			existingPlatforms.RemoveRange (0, discarded);
 		}
 	}
 		

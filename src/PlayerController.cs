@@ -89,7 +89,7 @@ public class PlayerController : MonoBehaviour
         float gravityEffect = gravity;
         // True when no jump was in progress at the start of this frame; ice and water drift apply
         // only then.
-        bool pj = jumpSecondsLeft <= 0;
+        bool notJumping = jumpSecondsLeft <= 0;
 
         if (startsWithItem)
         {
@@ -215,7 +215,7 @@ public class PlayerController : MonoBehaviour
 
         moveDirection = transform.TransformDirection(moveDirection);
 
-        if (iceTime > 0.0f && pj != false)
+        if (iceTime > 0.0f && notJumping != false)
         {
             // Ice slides the player along the axis other than the jump's main axis.
             Vector3 iceSpeed = movementVector.x > movementVector.z ? Vector3.forward : Vector3.right;
@@ -231,7 +231,7 @@ public class PlayerController : MonoBehaviour
 
         if (currentTerrain == PlatformDescriptor.TerrainType.Water && !cd.waterIsQuicksand)
         {
-            if (pj && currentDescriptor)
+            if (notJumping && currentDescriptor)
             {
                 // Water carries the player along the tile's local -x, slowed with the tile's speed
                 // factor.

@@ -28,7 +28,7 @@ public class RandomCharacter : MonoBehaviour {
 	private Quaternion[] firstRotations;
 	private Vector3[] firstPositions;
 	private List<CharacterDescriptor> possibleCharacters = new List<CharacterDescriptor>();
-	private int totalWeigth;
+	private int totalWeight;
 	private float totalRotation;
 	private float spinSpeed;
 	private bool shouldReset;
@@ -72,12 +72,12 @@ public class RandomCharacter : MonoBehaviour {
 		}
 
 		possibleCharacters.Clear();
-		totalWeigth = 0;
+		totalWeight = 0;
 		foreach(GameObject p in this.characterSelect.availableCharacters) {
 			CharacterDescriptor character = p.GetComponent<CharacterDescriptor>();
 
 			// Total weight is the sum of drawRates; characters with rate zero can never be drawn.
-			totalWeigth += character.drawRate;
+			totalWeight += character.drawRate;
 			possibleCharacters.Add(character);
 		}
 
@@ -161,7 +161,7 @@ public class RandomCharacter : MonoBehaviour {
 		if (UserState.current.IsTutorialCompleted(UserState.TutorialStep.Machine)) {
 			// Weighted draw: with rates 5 and 15 and total 20, w 0 to 4 picks the first and 5 to
 			// 19 the second.
-			int w = UnityEngine.Random.Range(0, totalWeigth);
+			int w = UnityEngine.Random.Range(0, totalWeight);
 			drawChar = null;
 
 
