@@ -200,7 +200,7 @@ public class CharacterSelection : MonoBehaviour {
 		Vector3 delta = (Vector3.back + Vector3.right) * 4;
 		float targetPosition = 0;
 		for (int i = 0; i < availableCharacters.Length; i++) {
-			GameObject g = Instantiate (availableCharacters [i], Vector3.zero, transform.rotation) as GameObject;
+			GameObject g = Instantiate (availableCharacters [i], Vector3.zero, transform.rotation);
 			//add parent
 			GameObject parent = new GameObject ();
 			parent.transform.position = transform.position + delta * i;

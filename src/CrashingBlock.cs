@@ -24,7 +24,7 @@ public class CrashingBlock : MonoBehaviour {
 		PlayerController p = PlayerController.current;
 		time = blockAnimator.GetCurrentAnimatorStateInfo (0).normalizedTime % 1.0f;
 		if (time > 0.85f && !particlesCreated) {
-			GameObject particle = Instantiate (dustParticle, transform.position, transform.localRotation) as GameObject;
+			GameObject particle = Instantiate (dustParticle, transform.position, transform.localRotation);
 			particle.transform.parent = GameLogic.current.transform;
 			if (crashSound) {
 				AudioCenter.PlayClipAtPoint (crashSound, transform.position);
@@ -56,7 +56,7 @@ public class CrashingBlock : MonoBehaviour {
 	}
 
 	public void KillBlock() {
-		GameObject particle = Instantiate (dustParticle, transform.position, transform.localRotation) as GameObject;
+		GameObject particle = Instantiate (dustParticle, transform.position, transform.localRotation);
 		particle.transform.parent = GameLogic.current.transform;
 		if (crashSound) {
 			AudioCenter.PlayClipAtPoint (crashSound, transform.position);

@@ -353,7 +353,7 @@ public class GameLogic : MonoBehaviour {
 				pd2 = idPlatform.GetComponent<PlatformDescriptor> ();
 			}
 
-			GameObject platform = Instantiate (idPlatform, nextPosition [i], transform.rotation) as GameObject;
+			GameObject platform = Instantiate (idPlatform, nextPosition [i], transform.rotation);
 
 			// Rotatable platforms turn 90 degrees for direction 1. Platforms that force a change
 			// turn for direction 0 instead.
@@ -389,7 +389,7 @@ public class GameLogic : MonoBehaviour {
 
 			// ITEM CREATION
 			if (createItem && i == 1 && pd2.height == 0 && pd2.safe) {
-				GameObject newItem = Instantiate (rock, platform.transform.GetChild (0).position, platform.transform.GetChild (0).rotation) as GameObject;
+				GameObject newItem = Instantiate (rock, platform.transform.GetChild (0).position, platform.transform.GetChild (0).rotation);
 				newItem.transform.parent = gameObject.transform;
 				pd2.AttachItem (newItem);
 			} else if (pd2.height == 0 && pd2.terrain != PlatformDescriptor.TerrainType.NoTime) {
@@ -401,7 +401,7 @@ public class GameLogic : MonoBehaviour {
 					int newKey = kvp.Key - 1;
 
 					if (newKey == 0) {
-						GameObject newItem = Instantiate (kvp.Value, platform.transform.GetChild (0).position, platform.transform.GetChild (0).rotation) as GameObject;
+						GameObject newItem = Instantiate (kvp.Value, platform.transform.GetChild (0).position, platform.transform.GetChild (0).rotation);
 						newItem.transform.parent = gameObject.transform;
 						pd2.AttachItem (newItem);
 					} else {
@@ -580,7 +580,7 @@ public class GameLogic : MonoBehaviour {
 			coinText.gameObject.GetComponent<Animator> ().SetTrigger ("Increase");
 			break;
 		case ItemDescriptor.ItemType.BadLuck:
-			GameObject re = Instantiate (enemyBlock, PlayerController.current.transform.position + Vector3.up * 30, transform.rotation) as GameObject;
+			GameObject re = Instantiate (enemyBlock, PlayerController.current.transform.position + Vector3.up * 30, transform.rotation);
 
 			re.transform.SetParent (transform, true);
 			break;
@@ -679,7 +679,7 @@ public class GameLogic : MonoBehaviour {
 
 						GameObject idPlatform = options [UnityEngine.Random.Range (0, options.Count)];
 
-						GameObject platform = Instantiate (idPlatform, pd.transform.position, transform.rotation) as GameObject;
+						GameObject platform = Instantiate (idPlatform, pd.transform.position, transform.rotation);
 
 						pd.FlipOut ();
 						// The list slot is replaced in place with a platform keeping the same
@@ -914,7 +914,7 @@ public class GameLogic : MonoBehaviour {
 
 				// A start platform replaces it, raised by the old platform's height, so the player
 				// revives on solid ground. NoTime terrain is kept as it is.
-				GameObject platform = Instantiate (startPlatform, idPlatform.transform.position + Vector3.up*idPlatform.height, idPlatform.transform.rotation) as GameObject;
+				GameObject platform = Instantiate (startPlatform, idPlatform.transform.position + Vector3.up*idPlatform.height, idPlatform.transform.rotation);
 
 				idPlatform.FlipOut ();
 

@@ -33,7 +33,7 @@ public class ItemDescriptor : MonoBehaviour {
 			GameLogic.current.GetItem(itemType);
 			AudioCenter.PlayClipAtPoint (itemSound, transform.position);
 			if (particles) {
-				GameObject particle = Instantiate (particles, transform.position, transform.rotation) as GameObject;
+				GameObject particle = Instantiate (particles, transform.position, transform.rotation);
 				particle.transform.SetParent(transform.parent);
 			}
 			Destroy (gameObject);

@@ -11,7 +11,7 @@ public class LanguageSelection : MonoBehaviour {
 		// position.
 		int i = 0;
 		foreach(LocalizationSupport.LanguageData lang in localizationData.languages) {
-			GameObject langButtonObject = Instantiate(languageButton, languageButton.transform.position, languageButton.transform.rotation) as GameObject;
+			GameObject langButtonObject = Instantiate(languageButton, languageButton.transform.position, languageButton.transform.rotation);
 
 			// Passing false keeps the template's local layout values instead of preserving world
 			// position.

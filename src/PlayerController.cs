@@ -54,10 +54,10 @@ public class PlayerController : MonoBehaviour
         GameObject cc;
         if (UserState.character)
         {
-            cc = Instantiate(UserState.character.gameObject, Vector3.zero, transform.rotation) as GameObject;
+            cc = Instantiate(UserState.character.gameObject, Vector3.zero, transform.rotation);
         }
         else {
-            cc = Instantiate(fallbackCharacter, Vector3.zero, transform.rotation) as GameObject;
+            cc = Instantiate(fallbackCharacter, Vector3.zero, transform.rotation);
         }
         cd = cc.GetComponent<CharacterDescriptor>();
         speedOnIce *= cd.iceFactor;
@@ -600,7 +600,7 @@ public class PlayerController : MonoBehaviour
     {
         if (currentDescriptor.particles)
         {
-            GameObject go = Instantiate(currentDescriptor.particles, transform.position, transform.localRotation) as GameObject;
+            GameObject go = Instantiate(currentDescriptor.particles, transform.position, transform.localRotation);
             go.transform.parent = GameLogic.current.transform;
         }
     }

@@ -120,7 +120,7 @@ public class RandomCharacter : MonoBehaviour {
 				// counts back up to zero.
 				grabbingTime = -2f;
 
-				GameObject c = (GameObject)Instantiate(GetCharacter().gameObject);
+				GameObject c = Instantiate(GetCharacter().gameObject);
 				c.transform.SetParent(this.characterContainer.transform, false);
 			}
 		} else if (grabbingTime < 0) {

@@ -12,7 +12,7 @@ public class RockBehaviour : MonoBehaviour {
 	public void Break() {
 		AudioCenter.PlayClipAtPoint (rockSound, transform.position);
 		if (particles) {
-			GameObject particle = Instantiate (particles, transform.position, transform.rotation) as GameObject;
+			GameObject particle = Instantiate (particles, transform.position, transform.rotation);
 			particle.transform.SetParent (transform.parent);
 		}
 		Destroy (gameObject);

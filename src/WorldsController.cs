@@ -44,7 +44,7 @@ public class WorldsController : MonoBehaviour {
 		float w = content.GetComponent<RectTransform>().rect.width;
 
 		for (int i = 0; i < this.worldNames.Length; i++) {
-			GameObject worldObject = (GameObject)Instantiate(this.baseWorldComponent, this.baseWorldComponent.transform.position, this.baseWorldComponent.transform.rotation);
+			GameObject worldObject = Instantiate(this.baseWorldComponent, this.baseWorldComponent.transform.position, this.baseWorldComponent.transform.rotation);
 
 			worldObject.transform.SetParent(content.transform, false);
 
