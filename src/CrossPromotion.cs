@@ -47,7 +47,6 @@ public class CrossPromotion : MonoBehaviour {
 		JSONNode finalJson = null;
 		Dictionary<string,string> imagesToLoad = new Dictionary<string,string>();
 		try {
-			String jsonText = www.text;
 			JSONNode json = JSON.Parse (www.text);
 			foreach (JSONNode node in json["games"].Children) {
 				imagesToLoad.Add ((String)node ["id"], (String)node ["img"]);

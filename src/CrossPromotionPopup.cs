@@ -17,8 +17,7 @@ public class CrossPromotionPopup : MonoBehaviour {
 	void Update () {
 		if (!CrossPromotion.showed && CrossPromotion.IsReady()) {
 			crossPromotionImage.transform.parent.gameObject.SetActive (true);
-			string href = CrossPromotion.UpdateImage (crossPromotionImage);
-			url = href;
+			url = CrossPromotion.UpdateImage (crossPromotionImage);
 			CrossPromotion.showed = true;
 		}
 	}

@@ -65,10 +65,8 @@ public class DeltaDNAAnalytics : AnalyticsExtension {
 
 	public void LogPurchase(UnityEngine.Purchasing.PurchaseEventArgs args)
 	{
-		string store = "UNKNOWN";
-
-		// The server is always reported as GOOGLE; the UNKNOWN value above is overwritten.
-		store = "GOOGLE";
+		// The server is always reported as GOOGLE.
+		string store = "GOOGLE";
 
 		// Price goes in minor units, floored: a localized price of 0.99 becomes 99.
 		Transaction transaction = new Transaction("IAP - " + args.purchasedProduct.definition.id, "PURCHASE",

@@ -43,10 +43,8 @@ public class FacebookAnalytics : AnalyticsExtension {
 
 	public void LogPurchase(UnityEngine.Purchasing.PurchaseEventArgs args)
 	{
-		string store = "UNKNOWN";
-
-		// The reported server is always GOOGLE; UNKNOWN is overwritten.
-		store = "GOOGLE";
+		// The reported server is always GOOGLE.
+		string store = "GOOGLE";
 
 		// The amount is sent as the localized price, not in minor units as DeltaDNA receives it.
 		float logPurchaseAmount = (float)args.purchasedProduct.metadata.localizedPrice;

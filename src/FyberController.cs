@@ -30,11 +30,10 @@ public class FyberController : MonoBehaviour
 		// whole object.
 		if (instance == null)
 		{
-			string appId = String.Empty;
 			// Always uses the Android id and token; the iOS fields are not read.
-			appId = androidAppId;
+			string appId = androidAppId;
 
-			Settings settings = Fyber.With(appId)
+			Fyber.With(appId)
 				.WithSecurityToken(androidSecurityToken)
 				.Start();
 			FyberCallback.NativeError += HandleError;

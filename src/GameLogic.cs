@@ -998,10 +998,9 @@ public class GameLogic : MonoBehaviour {
 
 	public void ShareDeath(NativeShare ns) {
 		string screenShotName = "screenshot.png";
-		string link = "-";
 		string localScreenshotPath = Application.persistentDataPath + "/" + screenShotName;
 
-		link = "https://play.google.com/store/apps/details?id=com.braverex.tapjumpers";
+		string link = "https://play.google.com/store/apps/details?id=com.braverex.tapjumpers";
 		ns.Share(string.Format(LocalizationSupport.dictionary["GAME_SHARE_MESSAGE"], maxPlatforms + 1, link), localScreenshotPath, string.Empty, "Tap Jumpers");
 	}
 

@@ -29,9 +29,7 @@ public class LocalizationSupport : MonoBehaviour {
 			// The file name is relative to Resources/Localization; a missing asset leaves f null
 			// and the parse below fails.
 			TextAsset f = Resources.Load<TextAsset>("Localization/"+data.file);
-			JSONNode n = JSON.Parse(f.text);
-
-			json = n;
+			json = JSON.Parse(f.text);
 		}
 
 		public string this[string key] {

@@ -215,7 +215,7 @@ public class PlayerController : MonoBehaviour
 
         moveDirection = transform.TransformDirection(moveDirection);
 
-        if (iceTime > 0.0f && notJumping != false)
+        if (iceTime > 0.0f && notJumping)
         {
             // Ice slides the player along the axis other than the jump's main axis.
             Vector3 iceSpeed = movementVector.x > movementVector.z ? Vector3.forward : Vector3.right;

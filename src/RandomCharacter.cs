@@ -181,11 +181,8 @@ public class RandomCharacter : MonoBehaviour {
 			characterSelect.SetEnabled(true);
 		}
 
-		bool unlocked;
-
-		// Assignment inside the condition: logs a duplicate or a fresh unlock, and either way
-		// unlocks and selects it.
-		if (unlocked = UserState.current.IsCharacterUnlocked(drawChar.id)) {
+		// Logs a duplicate or a fresh unlock, and either way unlocks and selects it.
+		if (UserState.current.IsCharacterUnlocked(drawChar.id)) {
 			AnalyticsController.instance.LogEvent("characterDuplicated", new Dictionary<string, object>() {
 				{ "character", drawChar.id}
 			});
