@@ -167,7 +167,7 @@ public class PlayerController : MonoBehaviour
                 animator.SetTrigger("Fly");
             }
             //Solves Paper Bug
-            float deltaZ = transform.position.z % 4;
+            float deltaZ = transform.position.z % platformSize;
             if (deltaZ != 0.0f)
             {
                 // When correction is off the z drift is kept on left jumps and the x drift on
@@ -179,11 +179,11 @@ public class PlayerController : MonoBehaviour
                         movementVector.z -= deltaZ;
                     }
                     else {
-                        movementVector.z += (4 - deltaZ);
+                        movementVector.z += (platformSize - deltaZ);
                     }
                 }
             }
-            float deltaX = transform.position.x % 4;
+            float deltaX = transform.position.x % platformSize;
             //Fishing interest bug
             if (deltaX != 0.0f)
             {
@@ -195,7 +195,7 @@ public class PlayerController : MonoBehaviour
                         movementVector.x -= deltaX;
                     }
                     else {
-                        movementVector.x += (4 - deltaX);
+                        movementVector.x += (platformSize - deltaX);
                     }
                 }
             }
@@ -483,17 +483,17 @@ public class PlayerController : MonoBehaviour
         // This ray is cast and its result thrown away.
         Ray ray = new Ray();
         ray.direction = Vector3.down;
-        ray.origin = transform.position + Vector3.forward * 4;
+        ray.origin = transform.position + Vector3.forward * platformSize;
         Physics.RaycastAll(ray, 10);
         RaycastHit hit;
         PlatformDescriptor pd = null;
         // Casts upward from 2 units below the forward neighbour tile, then the right one, to find
         // the surface height to hover over.
-        if (Physics.Raycast(transform.position + Vector3.forward * 4 + Vector3.down * 2, Vector3.up, out hit))
+        if (Physics.Raycast(transform.position + Vector3.forward * platformSize + Vector3.down * 2, Vector3.up, out hit))
         {
             pd = hit.collider.GetComponentInParent<PlatformDescriptor>();
         }
-        else if (Physics.Raycast(transform.position + Vector3.right * 4 + Vector3.down * 2, Vector3.up, out hit))
+        else if (Physics.Raycast(transform.position + Vector3.right * platformSize + Vector3.down * 2, Vector3.up, out hit))
         {
             pd = hit.collider.GetComponentInParent<PlatformDescriptor>();
         }
