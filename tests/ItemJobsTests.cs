@@ -5,7 +5,7 @@ using Xunit;
 using static ExampleRun;
 
 /// <summary>
-/// GameScene job 12 (items in a run), played from the start on typed commands. A seed fixes the path; the
+/// GameScene items in a run, played from the start on typed commands. A seed fixes the path; the
 /// map marks items U (usable), C (coin), H (hourglass), B (bad luck).
 /// </summary>
 public class ItemJobsTests {

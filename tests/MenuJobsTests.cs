@@ -6,7 +6,7 @@ using Xunit;
 using static ExampleRun;
 
 /// <summary>
-/// MainMenu jobs 2, 3, 4, 6, 7, 8 and 9, each run from the start on typed commands.
+/// MainMenu carousel, play, claw machine, watched ads, worlds, settings and leaderboard, each run from the start on typed commands.
 /// </summary>
 public class MenuJobsTests {
 	[Fact]

@@ -6,8 +6,8 @@ using Xunit;
 using static ExampleRun;
 
 /// <summary>
-/// GameScene jobs 15 to 20 and 22 (pause, death, resurrection, restart and menu, share and rate, audio and
-/// Facebook coins, app pause), each run from the start on typed commands.
+/// GameScene pause, death, resurrection, restart and menu, share and rate, audio and Facebook coins, and
+/// app pause, each run from the start on typed commands.
 /// </summary>
 public class RunJobsTests {
 	const string NO_TUTORIAL = "{\"tutorials\":[0]}";

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Xunit;
 
 /// <summary>
-/// Jobs 13 (terrains and character abilities) and 14 (doors), played through the example kept open as a
+/// Terrains with character abilities, and doors, played through the example kept open as a
 /// child process, so each jump can be chosen from the map that `show` prints.
 /// </summary>
 public class TerrainDoorJobsTests {
@@ -88,7 +88,7 @@ public class TerrainDoorJobsTests {
 	}
 
 	/// <summary>
-	/// Job 13: four characters each walk their seed's path to the terrains that tell their abilities apart.
+	/// Four characters each walk their seed's path to the terrains that tell their abilities apart.
 	/// </summary>
 	[Fact]
 	public void TerrainsActOnTheCharacters () {
@@ -149,7 +149,7 @@ public class TerrainDoorJobsTests {
 	}
 
 	/// <summary>
-	/// Job 14: the fork at the level's end has a door on each branch; landing on one drops the rest, adds a
+	/// The fork at the level's end has a door on each branch; landing on one drops the rest, adds a
 	/// level and timeGainedPerLevel (5 s, less the jump's drain), and the path goes on from the door.
 	/// </summary>
 	[Fact]
