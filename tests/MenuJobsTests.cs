@@ -6,7 +6,8 @@ using Xunit;
 using static ExampleRun;
 
 /// <summary>
-/// MainMenu carousel, play, claw machine, watched ads, worlds, settings and leaderboard, each run from the start on typed commands.
+/// MainMenu carousel, play, claw machine, watched ads, worlds, settings and leaderboard, each run from
+/// the start on typed commands.
 /// </summary>
 public class MenuJobsTests {
 	[Fact]
